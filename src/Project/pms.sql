@@ -19,9 +19,10 @@ INSERT INTO "SYS_menudathq" VALUES
     ('1', 'HQ020000', '', '總部作業', 1, 0, 'B', ''),
     ('2', 'HQ020100', 'Login.aspx', '重新登入', 2, 0, 'B', 'C');
 INSERT INTO "POS_NM_STORE" VALUES ('1', '0001', '台中公益店', '', '臺中市'), ('2', '0000', '總公司', '', '臺北市');
+-- USER_PASSWD：base64(16 位元組 salt + PBKDF2-SHA1 10000 次 20 位元組)，種子密碼皆為 pms1234
 INSERT INTO "SYS_userdat" ("MsgId", "USER_ID", "USER_PASSWD", "USER_NAME", "USER_DEPT", "USER_PREM", "CREATE_DT", "NO_STORE", "Client_ID") VALUES
-    ('1', 'S001', 'pms1234', '王小明', '門市部', 1, now(), '0001', 'PMS'),
-    ('2', 'H001', 'pms1234', '陳大華', '總管理處', 3, now(), '', 'OTHER,PMS'),
-    ('3', 'S002', 'pms1234', '林美玲', '門市部', 1, now(), '0001', NULL);
+    ('1', 'S001', '9jH4+OjyrOwBnXNB7WxsZRL2JNFPEOAfBwMduniCeZc+ZcHO', '王小明', '門市部', 1, now(), '0001', 'PMS'),
+    ('2', 'H001', 'aR52aQmXr5vaaG7JBK/oHLih2QukKBG7g3ky1p7VS4LOhj5+', '陳大華', '總管理處', 3, now(), '', 'OTHER,PMS'),
+    ('3', 'S002', 'U4OjVfQZ+CDBTYw2PKEtXLUZeC/vm4KdWg71DHodOf6JIoc4', '林美玲', '門市部', 1, now(), '0001', NULL);
 -- H001 的權杖 LINE 已不認得
 INSERT INTO "LineNotify" VALUES ('TOKEN-S001', '', 'PMS', 'S001', now()), ('TOKEN-H001-OLD', '', 'PMS', 'H001', now());

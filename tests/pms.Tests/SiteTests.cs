@@ -137,10 +137,11 @@ public class SiteTests
     }
 
     [Fact]
-    public void Feedback_EmptyMessageOrNoFile_Alerts()
+    public void Feedback_EmptyMessageOrNoPicture_Alerts()
     {
         string myHtml = SignIn("S001");
         Assert.Equal("請輸入訊息。", Alert(Post(myHtml, null, "ctl00$ASPxMemoSMS", "", "ctl00$SMSOK", "發送")));
         Assert.Equal("請先讀取檔案。", Alert(Post(myHtml, null, "ctl00$SMSFileUpload", "上傳")));
+        Assert.Equal("請上傳圖片檔。", Alert(Post(myHtml, "notes.txt", "ctl00$SMSFileUpload", "上傳")));
     }
 }

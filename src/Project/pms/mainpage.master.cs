@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Security;
@@ -306,9 +307,13 @@ public partial class MainPage : System.Web.UI.MasterPage
             string MyFileUploadName = string.Empty;
 
             if (BrowserType.Equals("Firefox") || BrowserType.Equals("Chrome"))
-                MyFileUploadName = MyFileUploadSMS.PostedFile.FileName;
+                MyFileUploadName = Path.GetFileName(MyFileUploadSMS.PostedFile.FileName);
             else
                 MyFileUploadName = MyFileUploadSMS.FileName;
+
+            // 只存圖片檔，不存伺服器可執行的檔案
+            if (!new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }.Contains(Path.GetExtension(MyFileUploadName).ToLower()))
+            { showAlert("請上傳圖片檔。"); return; }
 
             MyFileUploadSMS.SaveAs(MyFilePath + MyFileUploadName);
 
