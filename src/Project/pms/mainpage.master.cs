@@ -26,9 +26,9 @@ public partial class MainPage : System.Web.UI.MasterPage
     private const int CONST_SUCCEED = 0; //成功
     private const int CONST_FAILURE = 1; //失敗
 
-    private string COSNT_L1 = "1";
-    private string COSNT_L2 = "2";
-    private string COSNT_L3 = "3";
+    private string CONST_L1 = "1";
+    private string CONST_L2 = "2";
+    private string CONST_L3 = "3";
 
     public T FindControl<T>(string id) where T : Control
     {
@@ -259,22 +259,22 @@ public partial class MainPage : System.Web.UI.MasterPage
         labHouse.Text = mf.GetUserNM_STORE(this.Session["LoginUserId"].ToString());
         {   // 抬頭左側顯示當日時間
 
-            int colorDyaOfWeek = 0;
+            int colorDayOfWeek = 0;
             DateTime dtime = DateTime.Now;
             TaiwanCalendar tcal = new TaiwanCalendar();
             string sDayOfWeek = tcal.GetDayOfWeek(dtime).ToString().Trim();
-            if (sDayOfWeek == "Sunday") { sDayOfWeek = "星期日"; colorDyaOfWeek = 0; }
-            else if (sDayOfWeek == "Monday") { sDayOfWeek = "星期一"; colorDyaOfWeek = 1; }
-            else if (sDayOfWeek == "Tuesday") { sDayOfWeek = "星期二"; colorDyaOfWeek = 2; }
-            else if (sDayOfWeek == "Wednesday") { sDayOfWeek = "星期三"; colorDyaOfWeek = 3; }
-            else if (sDayOfWeek == "Thursday") { sDayOfWeek = "星期四"; colorDyaOfWeek = 4; }
-            else if (sDayOfWeek == "Friday") { sDayOfWeek = "星期五"; colorDyaOfWeek = 5; }
-            else if (sDayOfWeek == "Saturday") { sDayOfWeek = "星期六"; colorDyaOfWeek = 6; }
+            if (sDayOfWeek == "Sunday") { sDayOfWeek = "星期日"; colorDayOfWeek = 0; }
+            else if (sDayOfWeek == "Monday") { sDayOfWeek = "星期一"; colorDayOfWeek = 1; }
+            else if (sDayOfWeek == "Tuesday") { sDayOfWeek = "星期二"; colorDayOfWeek = 2; }
+            else if (sDayOfWeek == "Wednesday") { sDayOfWeek = "星期三"; colorDayOfWeek = 3; }
+            else if (sDayOfWeek == "Thursday") { sDayOfWeek = "星期四"; colorDayOfWeek = 4; }
+            else if (sDayOfWeek == "Friday") { sDayOfWeek = "星期五"; colorDayOfWeek = 5; }
+            else if (sDayOfWeek == "Saturday") { sDayOfWeek = "星期六"; colorDayOfWeek = 6; }
             
             labDay.Text = String.Format("{0}年{1}月{2}日{3}", tcal.GetYear(dtime), tcal.GetMonth(dtime), tcal.GetDayOfMonth(dtime), sDayOfWeek);
             
-            if (colorDyaOfWeek == 6) { labDay.ForeColor = System.Drawing.Color.Green; }
-            else if (colorDyaOfWeek == 0) { labDay.ForeColor = System.Drawing.Color.Red; }
+            if (colorDayOfWeek == 6) { labDay.ForeColor = System.Drawing.Color.Green; }
+            else if (colorDayOfWeek == 0) { labDay.ForeColor = System.Drawing.Color.Red; }
             else { labDay.ForeColor = System.Drawing.Color.Black; }
             
         }
@@ -359,7 +359,7 @@ public partial class MainPage : System.Web.UI.MasterPage
                     mySYS_userdat.USER_NAME = "";
                     mySYS_userdat.USER_DEPT = "";
                     mySYS_userdat.USER_MEMO = "";
-                    mySYS_userdat.USER_PREM = Convert.ToInt16(COSNT_L1);
+                    mySYS_userdat.USER_PREM = Convert.ToInt16(CONST_L1);
                     mySYS_userdat.CREATE_ID = "";
                     mySYS_userdat.CREATE_DT = DateTime.Now;
                     mySYS_userdat.NO_STORE = "";
@@ -416,10 +416,10 @@ public partial class MainPage : System.Web.UI.MasterPage
                             LineNotify2.CREATE_ID = myUserID[i];
                             LineNotify2.CREATE_DT = DateTime.Now;
                         }
-                        var my01 = from b in NEWPMS.LineNotify
-                                   where b.Client_ID == LineNotify2.Client_ID && b.CREATE_ID == LineNotify2.CREATE_ID
-                                   select b;
-                        foreach (var item in my01)
+                        var myLineNotifyResult = from b in NEWPMS.LineNotify
+                                                 where b.Client_ID == LineNotify2.Client_ID && b.CREATE_ID == LineNotify2.CREATE_ID
+                                                 select b;
+                        foreach (var item in myLineNotifyResult)
                         {
                             myLineNotify.access_token = mf.ISDBNULLT(item.access_token);
                             myLineNotify.authorize_code = mf.ISDBNULLT(item.authorize_code);
@@ -446,7 +446,7 @@ public partial class MainPage : System.Web.UI.MasterPage
                     mycPOS_NM_STORE.KEY_TEXT = "";
                     mycPOS_NM_STORE = mf.GetPOS_NM_STORE(mycPOS_NM_STORE);
                 }
-                string myMSG01 = mycPOS_NM_STORE.NM_STORE;
+                string myNM_STORE = mycPOS_NM_STORE.NM_STORE;
 
                 // 取訊息及傳送
                 string message = string.Empty;
@@ -454,7 +454,7 @@ public partial class MainPage : System.Web.UI.MasterPage
                     message += Environment.NewLine;
                     message += string.Format("【意見反應】{0}", DateTime.Now) + Environment.NewLine;
                     message += string.Format("【反應人】{0}", myTitle) + Environment.NewLine;
-                    message += string.Format("【反應門市】{0}", myMSG01) + Environment.NewLine;
+                    message += string.Format("【反應門市】{0}", myNM_STORE) + Environment.NewLine;
                     message += ASPxMemoSMS.Text.Trim().ToString() + Environment.NewLine;
                 } // 取訊息及傳送
 
