@@ -279,7 +279,7 @@ public partial class MainPage : System.Web.UI.MasterPage
             
         }
         {   // 抬頭右側顯示天氣狀況
-            if ((mf.ISDBNULLT(this.Session["WCBstring"]).ToString().Length) > 0)
+            if ((mf.ISDBNULLT(this.Session["WCBstring"]).Length) > 0)
             {
                 labWCB.Text = this.Session["WCBstring"].ToString();
             }
@@ -298,12 +298,11 @@ public partial class MainPage : System.Web.UI.MasterPage
         FileUpload MyFileUploadSMS = FindControl<FileUpload>(ASPxPopupControlSMS, "FileUploadSMS");
 
         HttpBrowserCapabilities browser = Request.Browser;
-        string BrowserType = browser.Browser.ToString();
+        string BrowserType = browser.Browser;
 
         if (MyFileUploadSMS.HasFile)
         {
-            string xPath2 = WebConfigurationManager.AppSettings["LINEPATH"];
-            string MyFilePath = xPath2;
+            string MyFilePath = WebConfigurationManager.AppSettings["LINEPATH"];
             string MyFileUploadName = string.Empty;
 
             if (BrowserType.Equals("Firefox") || BrowserType.Equals("Chrome"))
@@ -390,7 +389,7 @@ public partial class MainPage : System.Web.UI.MasterPage
                     mySYS_userdat.IMG = mf.ISDBNULLT(item.IMG);
                     mySYS_userdat.Client_ID = mf.ISDBNULLT(item.Client_ID);
 
-                    string[] Tokens = mySYS_userdat.Client_ID.ToString().Split(',');
+                    string[] Tokens = mySYS_userdat.Client_ID.Split(',');
                     foreach (string Token in Tokens)
                     {
                         if (Token.Equals(myLineNotify.Client_ID))
@@ -455,7 +454,7 @@ public partial class MainPage : System.Web.UI.MasterPage
                     message += string.Format("【意見反應】{0}", DateTime.Now) + Environment.NewLine;
                     message += string.Format("【反應人】{0}", myTitle) + Environment.NewLine;
                     message += string.Format("【反應門市】{0}", myNM_STORE) + Environment.NewLine;
-                    message += ASPxMemoSMS.Text.Trim().ToString() + Environment.NewLine;
+                    message += ASPxMemoSMS.Text.Trim() + Environment.NewLine;
                 } // 取訊息及傳送
 
                 List<string> myNotification = new List<string>();
